@@ -49,4 +49,23 @@ namespace WELVANO
         void DoString(string content);
         IWelvanoLuaFunc GetLuaFunction(string funcName);
     }
+
+    public class WelvanoLuaFuncAdapter : IWelvanoLuaFunc {
+        private LuaFunction LuaFunc;
+
+        public WelvanoLuaFuncAdapter(LuaFunction luaFunc){
+            LuaFunc = luaFunc;
+        }
+
+        /// <summary>
+        /// Each argument goes to the Lua function as its own parameter.
+        /// </summary>
+        public void Call(params object[] args){
+            LuaFunc.Call(args);
+        }
+    }
+
+    public interface IWelvanoLuaFunc{
+        void Call(params object[] args);
+    }
 }
