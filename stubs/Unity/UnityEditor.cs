@@ -89,14 +89,12 @@ namespace UnityEditor
     [Flags]
     public enum BuildOptions
     {
-        None = 0,
         Development = 1,
         ShowBuiltPlayer = 2
     }
 
     public enum MessageType
     {
-        None,
         Info,
         Warning,
         Error
