@@ -14,7 +14,6 @@ namespace UnityEditor
     {
         public string menuItem;
         public bool validate;
-        public int priority;
 
         public MenuItem(string itemName) : this(itemName, false, 1000)
         {
@@ -24,7 +23,6 @@ namespace UnityEditor
         {
             menuItem = itemName;
             validate = isValidateFunction;
-            this.priority = priority;
         }
     }
 
