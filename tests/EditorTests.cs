@@ -128,9 +128,12 @@ public class EditorTests : UnityProject
         Assert.Contains("Toggle: Native Plugins = True", Output);
         Assert.Contains("Button: Done", Section("Plugins Settings"));
 
+        SettingsDone(true);
         EditorUserBuildSettings.activeBuildTarget = BuildTarget.WebGL;
+        ClearOutput();
         UnityHost.Frame();
         Assert.Contains("Button: This platform is currently not supported! [" + Color.red + "]", Output);
+        Assert.Contains("Button: Not ready to build.", Section("Start Build"));
     }
 
     [Theory]

@@ -314,10 +314,11 @@ namespace WELVANO
             EditorGUILayout.LabelField("Plugins Settings", EditorStyles.boldLabel);
             EditorGUILayout.EnumPopup("Build Target", eWELVANOTarget);
             
-            // An unsupported target ends this section early, so bPluginsDone keeps whatever value
-            // it had from an earlier frame.
+            // An unsupported target ends this section early, with bPluginsDone cleared so that a
+            // value from an earlier frame does not offer a build.
             if(eWELVANOTarget == WELVANOTarget.Unsupported)
             {
+                bPluginsDone = false;
                 GUI.backgroundColor = Color.red;
                 GUILayout.Button("This platform is currently not supported!");
                 GUI.backgroundColor = Color.white;

@@ -77,17 +77,19 @@ public class RegisterValue
 
 	public object[] GetValue()
 	{
-		// Null means the weakly held target has been collected.
-		if (!fieldInfo.IsStatic && (instance.Target == null || !instance.IsAlive))
+		// Null means the weakly held target has been collected. The target is read once, so it
+		// stays alive until its field has been read.
+		object target = (fieldInfo.IsStatic ? null : instance.Target);
+		if (!fieldInfo.IsStatic && target == null)
 		{
 			return null;
 		}
 		if (fieldInfo.FieldType == typeof(Vector3))
 		{
-			Vector3 vector = (Vector3)fieldInfo.GetValue(fieldInfo.IsStatic ? null : instance.Target);
+			Vector3 vector = (Vector3)fieldInfo.GetValue(target);
 			// A Vector3 becomes three floats. Any other type gives one element.
 			return new object[3] { vector.x, vector.y, vector.z };
 		}
-		return new object[1] { fieldInfo.GetValue(fieldInfo.IsStatic ? null : instance.Target) };
+		return new object[1] { fieldInfo.GetValue(target) };
 	}
 }
