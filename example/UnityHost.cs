@@ -16,7 +16,7 @@ public static class UnityHost
     public static bool RunMenu(string path)
     {
         MethodInfo item = null;
-        foreach (Type type in typeof(DrameTo).Assembly.GetTypes())
+        foreach (Type type in typeof(WELVANOChecker).Assembly.GetTypes())
         {
             foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {

@@ -32,7 +32,7 @@ public class EditorTests : UnityProject
         Assert.True(UnityHost.RunMenu("Garsario/WELVANO"));
         Assert.True(UnityHost.RunMenu("Garsario/WELVANO"));
 
-        Assert.Single(EditorWindow.openWindows.FindAll(delegate(EditorWindow w) { return w is DrameTo; }));
+        Assert.Single(EditorWindow.openWindows.FindAll(delegate(EditorWindow w) { return w is WELVANOChecker; }));
         foreach (string section in new string[] { "WELVANO Key", "Build Settings", "Plugins Settings", "Start Build" })
             Assert.Contains("Label: " + section + "\n", Output);
     }

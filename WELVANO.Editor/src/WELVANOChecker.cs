@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace WELVANO
 {
-    public class DrameTo : EditorWindow
+    public class WELVANOChecker : EditorWindow
     {
         // Build Settings
         private static ScriptBackend eScriptBackend = ScriptBackend.Unknown;
@@ -49,7 +49,7 @@ namespace WELVANO
             bDevelopmentBuild = EditorUserBuildSettings.development;
 
             //Show existing window instance. If one doesn't exist, make one
-            EditorWindow.GetWindow(typeof(DrameTo), false, "WELVANOTools");
+            EditorWindow.GetWindow(typeof(WELVANOChecker), false, "WELVANOTools");
         }
 
 
