@@ -108,19 +108,19 @@ namespace WELVANO
                     MethodInfo setScriptingBackend = typeof(PlayerSettings).GetMethod("SetPropertyInt", new Type[] { typeof(string), typeof(int), typeof(BuildTargetGroup) });
                     if (scriptImplType != null && setScriptingBackend != null && getScriptingBackend != null)
                     {
-                        System.Object isBackend = getScriptingBackend.Invoke(null, new object[] { "ScriptingBackend", BuildTargetGroup.iOS });
-                        if (isBackend != null)
+                        System.Object scriptingBackend = getScriptingBackend.Invoke(null, new object[] { "ScriptingBackend", BuildTargetGroup.iOS });
+                        if (scriptingBackend != null)
                         {
                             // The stored backend is compared as an int against the values parsed
                             // from UnityEditor.ScriptingImplementation by name, so a renamed or
                             // missing member makes Enum.Parse throw. A stored value that matches
                             // neither name leaves eScriptBackend at its previous value, which
                             // starts as Unknown.
-                            if (int.Parse(isBackend.ToString()) == (int)Enum.Parse(scriptImplType, "IL2CPP", true))
+                            if (int.Parse(scriptingBackend.ToString()) == (int)Enum.Parse(scriptImplType, "IL2CPP", true))
                             {
                                 eScriptBackend = ScriptBackend.IL2CPP;
                             }
-                            else if (int.Parse(isBackend.ToString()) == (int)Enum.Parse(scriptImplType, "Mono2x", true))
+                            else if (int.Parse(scriptingBackend.ToString()) == (int)Enum.Parse(scriptImplType, "Mono2x", true))
                             {
                                 eScriptBackend = ScriptBackend.Mono2x;
                             }

@@ -186,7 +186,7 @@ namespace  WELVANO
 
         public static List<string> CheckManagedPlugin(WELVANOTarget eWELVANOTarget)
         {
-            List<string> cNULL = new List<string>();
+            List<string> missingLibPaths = new List<string>();
 
             // Null means the target has no entry, as with Unsupported. An empty list means nothing
             // is missing.
@@ -199,16 +199,16 @@ namespace  WELVANO
             {
                 if ( !File.Exists(_sLibPath) )
                 {
-                    cNULL.Add(_sLibPath);
+                    missingLibPaths.Add(_sLibPath);
                 }
             }
 
-            return cNULL;
+            return missingLibPaths;
         }
 
         public static List<string> CheckNativePlugin(WELVANOTarget eWELVANOTarget)
         {
-            List<string> cNULL = new List<string>();
+            List<string> missingLibPaths = new List<string>();
 
             // Null means the target has no entry. An empty list means every native file was found.
             if (!nativeLibPath4Target.ContainsKey(eWELVANOTarget))
@@ -225,11 +225,11 @@ namespace  WELVANO
                     if (_sLibPath.EndsWith(".bundle") && System.IO.Directory.Exists(_sLibPath))
                         continue;
 
-                    cNULL.Add(_sLibPath);
+                    missingLibPaths.Add(_sLibPath);
                 }
             }
 
-            return cNULL;
+            return missingLibPaths;
         }
 
         static bool CheckOculusBuild()
