@@ -50,17 +50,16 @@ public class RegisterValue
 			fieldInfo = null;
 			return false;
 		}
-		bool flag = false;
+		bool supported = false;
 		foreach(var supportType in SupportedTypes)
 		{
 			// Only exact type matches count, so a convertible type such as double is rejected.
 			if (supportType.Equals(fieldInfo.FieldType))
 			{
-				flag = true;
-				continue;
+				supported = true;
 			}
 		}
-		if (flag == false)
+		if (!supported)
 		{
 			Debug.LogError("WELVANOEngine: Register an unsupported FieldType <" + fieldInfo.FieldType + ">.");
 			return false;
