@@ -251,7 +251,7 @@ namespace  WELVANO
         {
             // A variant counts as installed only when none of its managed files is missing. Native
             // files play no part in detecting the variant.
-            return ( CheckManagedPlugin(target).Count == 0 ) ? true : false;
+            return CheckManagedPlugin(target).Count == 0;
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace  WELVANO
         {
             // All iPhone variant names contain "iPhone", so the whole family is excluded by this
             // text test.
-            return (Target != WELVANOTarget.Unsupported && !Target.ToString().Contains("iPhone")) ? true : false;
+            return Target != WELVANOTarget.Unsupported && !Target.ToString().Contains("iPhone");
         }
 
         [MenuItem("WELVANO/Build WELVANO Player for Current Platform", false, 21)]

@@ -36,7 +36,7 @@ namespace RENVIRA
         
         public void Disable(){
             if (_inited)
-                WELVANOEngine.Set((IUWAAPI)null);
+                WELVANOEngine.Set(null);
         }
         
         /// <summary>
@@ -94,7 +94,7 @@ namespace RENVIRA
             if (!_inited)
                 return;
             RegisterValue registerValue = new RegisterValue ();
-            if (registerValue.Init ((object)null, classType, fieldName, (string)null, updateInterval))
+            if (registerValue.Init (null, classType, fieldName, null, updateInterval))
 				LuaManager.LuaFunc["APIRegister"].Call(registerValue);
         }
 
@@ -105,7 +105,7 @@ namespace RENVIRA
             if (!_inited)
                 return;
             RegisterValue registerValue = new RegisterValue ();
-            if (registerValue.Init (classObj, (Type)null, fieldName, instanceName, updateInterval))
+            if (registerValue.Init (classObj, null, fieldName, instanceName, updateInterval))
             LuaManager.LuaFunc["APIRegister"].Call(registerValue);
         }
     }
